@@ -1,0 +1,11 @@
+namespace GreekEcrs.CitizenIII.Models
+{
+    /// <summary>
+    /// Explicit codes 0 and 1; changing them changes the stored values.
+    /// </summary>
+    public enum CashInOutType
+    {
+        CashIn = 0,
+        CashOut = 1
+    }
+}
