@@ -1381,7 +1381,7 @@ namespace GreekEcrs.CitizenIII
                             Type = PaymentType.Cash
                         };
                         var paymentResult = Payment(payment);
-                        if(paymentResult.PaymentStatus == Models.PaymentStatus.IsPay && paymentResult.BalanceToPay == 0)
+                        if(paymentResult.PaymentStatus == LastPaymentStatus.PaymentFinished && paymentResult.BalanceToPay == 0)
                         {
                             CloseOrCancelTransaction(new CloseCancelTransaction()
                             {

@@ -313,7 +313,7 @@ namespace GreekEcrs.CitizenIII
                 Console.WriteLine("Start PosPaymentProcess");
                 var resp = PosPaymentProcess(bill.Payway == BillInfo.Payways.ExpressIris ? "IRIS" : "ΚΑΡΤΑ",
                     getPosIdFromExpress(bill.PosId),
-                    bill.Payway == BillInfo.Payways.ExpressIris ? PaymentType.IRIS : PaymentType.EftPosPayment,
+                    bill.Payway == BillInfo.Payways.ExpressIris ? PaymentType.IRIS : PaymentType.Cards,
                     decimal.Zero);
 
                 if (resp.PaymentStatus == LastPaymentStatus.PaymentFinished && resp.BalanceToPay <= decimal.Zero)

@@ -12,7 +12,7 @@ namespace CitizenIII {
         /// FinalClosureForTable with fixed arguments.
         /// </summary>
         private static void Main(string[] args) {
-            var client = new CitizenIIIClient("10.130.12.44");
+            var client = new CitizenIIIClient(args.Length > 0 ? args[0] : "10.130.12.44");
             var status = client.ReadDeviceStatus();
             Console.WriteLine("ReadDeviceStatus:");
             Console.WriteLine(status.ToString());
@@ -22,7 +22,7 @@ namespace CitizenIII {
                 Console.WriteLine("Payment Result:");
                 Console.WriteLine(result);
 
-                if (result.PaymentStatus == PaymentStatus.PaymentSuccess && result.BalanceToPay == 0) {
+                if (result.PaymentStatus == LastPaymentStatus.PaymentFinished && result.BalanceToPay == 0) {
                     var closeTransaction = client.CloseOrCancelTransaction(new CloseCancelTransaction { Type = CloseCancelTransactionType.CloseOpenReceipt });
                     Console.WriteLine("CloseTransaction response");
                     Console.WriteLine(closeTransaction);

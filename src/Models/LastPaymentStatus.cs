@@ -5,6 +5,6 @@ namespace GreekEcrs.CitizenIII.Models
         /// <summary>
         /// Implicit codes 0 to 2 match the parsed status digit; order matters.
         /// </summary>
-        NoInfo, PaymentInProgress, ErrorBeforeSendtoEftPos
+        NoInfo, PaymentInProgress, ErrorBeforeSendtoEftPos, PaymentFinished = NoInfo
     }
 }
