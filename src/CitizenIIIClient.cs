@@ -741,9 +741,9 @@ namespace GreekEcrs.CitizenIII
         }
 
         /// <summary>
-        /// Reads the selected receipt by repeating "N". Field 3 of each reply is appended,
-        /// including the last one. The loop stops when field 1 is "0", and every reply needs at
-        /// least three fields.
+        /// Reads the selected receipt by repeating "N", whose reply is "00/more/line". The line
+        /// (index 2) is appended, including the last one. The loop stops when the more-lines flag
+        /// (index 1) is "0", and every reply needs at least three fields.
         /// </summary>
         public string ReadReceiptFromFlashMemory()
         {
@@ -762,7 +762,7 @@ namespace GreekEcrs.CitizenIII
 
                 string[] responseParts = Protocal.CitizenIIIResponse.Split('/');
                 stringBuilder.AppendLine(responseParts[2]);
-                if (responseParts[0] == "0")
+                if (responseParts[1] == "0")
                 {
                     break;
                 }
