@@ -238,16 +238,16 @@ namespace GreekEcrs.CitizenIII
                         // recorded.
                         res.ItemId = int.Parse(g["Id"].ToString());
                         ItemSaleResults.Add(res);
-                        // The difference to cenapozlava is sent as a discount right after the
-                        // item. For example, unit 10.00 and cenapozlava 8.00 give 2.00 labelled
-                        // "Εκπτωση 20%". No discount is sent when cenapozlava is equal or higher.
+                        // The difference to cenapozlava, times the quantity, is sent as a discount
+                        // right after the item. For example, 2 at unit 10.00 and cenapozlava 8.00
+                        // give 4.00 labelled "Εκπτωση 20%". None when cenapozlava is equal or higher.
                         var itemprice = Convert.ToDecimal(g["cenapozlava"]);
                         if (saleItem.UnitPrice > itemprice)
                             client.DiscountItem(new DiscountMarkUp
                             {
                                 VatCode = saleItem.DepartmentCode.Value,
                                 Description = $"Εκπτωση {((saleItem.UnitPrice - itemprice) / saleItem.UnitPrice * 100):N0}%",
-                                Amount = saleItem.UnitPrice - itemprice,
+                                Amount = (saleItem.UnitPrice - itemprice) * (decimal)saleItem.Quantity,
                                 Type = DiscountMarkUpType.DiscountInSales
                             });
                     }

@@ -455,8 +455,10 @@ namespace CitizenIIIDevice
             {
                 return "45";
             }
+            // A discount or markup in sales belongs to the line before it and shares its id.
             decimal amount = ParseAmount(f[5]);
             var line = new Line { Description = f[3] + f[4], Quantity = 1, Price = amount, Amount = f[1] == "1" || f[1] == "2" ? -amount : amount };
+            line.Id = f[1] == "1" || f[1] == "3" ? current.Lines.LastOrDefault()?.Id ?? 0 : 0;
             current.Lines.Add(line);
             current.Order?.Lines.Add(line);
             return Ok();
