@@ -208,7 +208,8 @@ namespace GreekEcrs {
 
             var sw = Stopwatch.StartNew();
 
-            // Waits up to 10 s for the previous command file to go away, then returns 9401.
+            // Waits up to 10 s for the previous command file to go away and its folder to be
+            // reachable, then returns 9401.
             do {
                 try {
                     output.Delete();
@@ -223,7 +224,7 @@ namespace GreekEcrs {
                 if (sw.Elapsed > TimeSpan.FromSeconds(10)) {
                     return 9401;
                 }
-            } while (output.Exists);
+            } while (output.Exists || !output.Directory.Exists);
 
 
             // The file is written whole and closed before the wait below, so the device sees the
@@ -237,7 +238,7 @@ namespace GreekEcrs {
             // Success means only that the device removed the command file within 60 s; otherwise 5
             // is returned. The reply in output.prn is not read here.
             sw.Restart();
-            while (output.Exists) {
+            while (File.Exists(output.FullName)) {
                 Thread.Sleep(100);
                 if (sw.Elapsed > TimeSpan.FromSeconds(60)) {
                     return 5;
@@ -282,11 +283,11 @@ namespace GreekEcrs {
                 if (item["primaryPackage"] == DBNull.Value || !Convert.ToBoolean(item["primaryPackage"])) {
                     var tovar = new Tovar(true);
                     bill.FillTovarWithRow(ref tovar, item);
-                    // Unlike SaleItem, the plu carries the sold price. With cena 5, cenapozlava 4
-                    // and quantity 3, this gives plu at 4 and mod -3.00. A zero price lands in the
-                    // "dis" branch as 0.00.
+                    // As in SaleItem, a sold price under cena goes out as plu at cena and a mod for
+                    // the difference: cena 5, cenapozlava 4 and quantity 3 give plu at 5 and mod
+                    // -3.00. A zero price lands in the "dis" branch as 0.00.
                     if (tovar.cenapozlava > 0) {
-                        stringBuilder.AppendLine(Plu(tovar, tovar.cenapozlava, bill.IsTakeAway));
+                        stringBuilder.AppendLine(Plu(tovar, Math.Max(tovar.cena, tovar.cenapozlava), bill.IsTakeAway));
 
                         if (tovar.cenapozlava < tovar.cena) {
                             stringBuilder.AppendLine(Mod((tovar.cena - tovar.cenapozlava) * (decimal)tovar.mnozstvo));
