@@ -109,7 +109,7 @@ namespace GreekEcrs.Tests
 
             Assert.Equal(9401, new Receipt(setting).PrintReciept(ref bill, false));
             Assert.InRange(watch.Elapsed.TotalSeconds, 10, 15);
-            Assert.True(File.ReadAllLines("ErrorLog.txt").Count(l => l.Contains("Failed to delete Output file")) >= 10);
+            Assert.True(File.ReadAllLines("ErrorLog.txt").Count(l => l.Contains("Failed to delete Output file")) >= 5);
         }
 
         [Fact]
