@@ -50,7 +50,6 @@ namespace CitizenIIIDevice
         private readonly List<int> zNotSentToGsis = new List<int>();
         private string[] vatRates = { "6", "13", "24", "36", "0" };
         private string[] footer = new string[12];
-        private readonly string[] display = { "", "" };
 
         // "S" fields 1 to 27, as SetParameters writes them.
         private readonly string[] parameters =
@@ -328,10 +327,6 @@ namespace CitizenIIIDevice
 
         private string Print(string[] f)
         {
-            if (f[0] == "7")
-            {
-                display[int.Parse(f[1]) == 2 ? 1 : 0] = f[2];
-            }
             Console.WriteLine($"   [print {f[0]}] {string.Join(" ", f.Skip(1))}");
             return Ok();
         }
