@@ -392,8 +392,8 @@ namespace GreekEcrs.CitizenIII
         /// <summary>
         /// Drains pending report files from device memory to disk by polling "Q/1" until the device
         /// reports status "3". The fourth field of each reply is the status. "0" names a new file,
-        /// "1" carries one line of it, and "2" marks one file as complete. Any exception is logged
-        /// and the loop polls again, so this returns only after status "3".
+        /// "1" carries one line of it, and "2" marks one file as complete. A busy device is polled
+        /// again; any other exception is logged and thrown. This returns after status "3".
         /// </summary>
         public string ReadFlashMemoryQ(string Path = "")
         {
@@ -464,6 +464,7 @@ namespace GreekEcrs.CitizenIII
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
+                    throw;
                 }
             }
             return "OK";
@@ -830,9 +831,10 @@ namespace GreekEcrs.CitizenIII
             var splitedLines = Footer.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             if(splitedLines.Length == 1 )
             {
-                // Text with no line breaks is cut into 42-character chunks, at most six. For
-                // example, 100 characters give lines of 42, 42 and 16, and anything past 252
-                // characters is dropped.
+                // A single line, without its line breaks, is cut into 42-character chunks, at most
+                // six. For example, 100 characters give lines of 42, 42 and 16, and anything past
+                // 252 characters is dropped.
+                Footer = splitedLines[0];
                 int start = 0;
                 for (int i = 0; i < 6; i++)
                 {
@@ -1164,8 +1166,8 @@ namespace GreekEcrs.CitizenIII
         }
 
         /// <summary>
-        /// On WrongTableStateException the table is opened and the closure is attempted again by
-        /// recursion. There is no retry count, so a table that keeps failing keeps recursing.
+        /// On WrongTableStateException the table is opened and the closure is sent once more; a
+        /// second WrongTableStateException is thrown to the caller.
         /// </summary>
         public string StartClosureForTable(int TableIndex, bool IsReceipt)
         {
@@ -1186,7 +1188,9 @@ namespace GreekEcrs.CitizenIII
             catch (WrongTableStateException)
             {
                 Console.WriteLine(OpenTable(TableIndex));
-                return StartClosureForTable(TableIndex, IsReceipt);
+                Protocal.SendPacket(message);
+                Console.WriteLine(Protocal.CitizenIIIResponse);
+                return Protocal.CitizenIIIResponse;
             }
             catch (Exception)
             {

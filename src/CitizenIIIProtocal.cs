@@ -92,9 +92,9 @@ namespace GreekEcrs.CitizenIII
                 Console.WriteLine("Packet sent: " + fullRequest);
 
                 StringBuilder sb = new StringBuilder();
-                // A read under 1024 bytes ends the reply. If the first Receive throws, recv is
-                // still 0 and the loop ends with nothing read. After a full 1024-byte read, a
-                // throw leaves recv at 1024 and Receive is tried again.
+                // A read under 1024 bytes ends the reply, and so does a Receive that throws:
+                // after a full 1024-byte read, the timeout ends the reply with what was read. If
+                // the first Receive throws, the loop ends with nothing read.
                 do
                 {
                     try
@@ -109,6 +109,7 @@ namespace GreekEcrs.CitizenIII
                     catch (Exception ex) // Handle socket timeout
                     {
                         Console.WriteLine("Socket timeout: " + ex.Message);
+                        break;
                     }
                 } while (recv > 0);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GreekEcrs.CitizenIII.Models;
 
 
@@ -32,12 +33,11 @@ namespace GreekEcrs.CitizenIII.Extensions
 
             result.EcrIdIn_the_Store = Convert.ToInt32(parameter[4]);
             result.EcrDescription = parameter[5];
-            // Convert.ToDecimal uses the current culture, so the decimal separator follows the
-            // machine's settings.
-            result.MaxUnitPrice = Convert.ToDecimal(parameter[6]);
-            result.MaxSaleQuantity = Convert.ToDecimal(parameter[7]);
-            result.MaxTotalAmount = Convert.ToDecimal(parameter[8]);
-            result.MaxDailySaleAmount = Convert.ToDecimal(parameter[9]);
+            // The limits are written with '.' decimals whatever the machine's culture.
+            result.MaxUnitPrice = Convert.ToDecimal(parameter[6], CultureInfo.InvariantCulture);
+            result.MaxSaleQuantity = Convert.ToDecimal(parameter[7], CultureInfo.InvariantCulture);
+            result.MaxTotalAmount = Convert.ToDecimal(parameter[8], CultureInfo.InvariantCulture);
+            result.MaxDailySaleAmount = Convert.ToDecimal(parameter[9], CultureInfo.InvariantCulture);
             result.ActiveClerks = Convert.ToInt32(parameter[10]);
             // The number is cast without a range check, so an unknown code gives an unnamed enum
             // value instead of an error.

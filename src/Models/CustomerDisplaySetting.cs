@@ -2,7 +2,7 @@ namespace GreekEcrs.CitizenIII.Models
 {
     public class CustomerDisplaySetting
     {
-        public string AdvertisingMessage { get; set; }
+        public string AdvertisingMessage { get; set; } = "";
 
         public bool EnableAdvertisingMessage { get; set; }
 

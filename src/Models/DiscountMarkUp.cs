@@ -60,12 +60,12 @@ namespace GreekEcrs.CitizenIII.Models
         }
 
         /// <summary>
-        /// Amounts use invariant N2, so 1234.5 is sent as "1,234.50".
+        /// Amounts use invariant F2, so 1234.5 is sent as "1234.50".
         /// </summary>
         public override string ToString()
         {
             return
-                $"4/{(int) Type}/{VatCode}/{Description}/{ExtededDescription}/{Amount.ToString("N2", CultureInfo.InvariantCulture)}/{AllocationAmountA.ToString("N2", CultureInfo.InvariantCulture)}/{AllocationAmountB.ToString("N2", CultureInfo.InvariantCulture)}/{AllocationAmountC.ToString("N2", CultureInfo.InvariantCulture)}/{AllocationAmountD.ToString("N2", CultureInfo.InvariantCulture)}/{AllocationAmountE.ToString("N2", CultureInfo.InvariantCulture)}";
+                $"4/{(int) Type}/{VatCode}/{Description}/{ExtededDescription}/{Amount.ToString("F2", CultureInfo.InvariantCulture)}/{AllocationAmountA.ToString("F2", CultureInfo.InvariantCulture)}/{AllocationAmountB.ToString("F2", CultureInfo.InvariantCulture)}/{AllocationAmountC.ToString("F2", CultureInfo.InvariantCulture)}/{AllocationAmountD.ToString("F2", CultureInfo.InvariantCulture)}/{AllocationAmountE.ToString("F2", CultureInfo.InvariantCulture)}";
         }
     }
 }

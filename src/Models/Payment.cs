@@ -66,10 +66,10 @@ namespace GreekEcrs.CitizenIII.Models
 
         public override string ToString()
         {
-            // This is the "5" payment command. The amount uses invariant "N2", so 1234.5 becomes
-            // "1,234.50". An unset EftPosId or transaction type is sent as an empty field.
+            // This is the "5" payment command. The amount uses invariant "F2", so 1234.5 becomes
+            // "1234.50". An unset EftPosId or transaction type is sent as an empty field.
             return string.Format("5/{0}/{1}/{2}/{3}/{4}/{5}/{6}/{7}", (int)Type, Description, ExtendedDescription,
-                Amount.ToString("N2", CultureInfo.InvariantCulture), EftPosId ?? (int?)null, EftPosTransactionType.HasValue ? ((int)EftPosTransactionType).ToString() : "", EftPosTid, Base64UrlEftPopsReply);
+                Amount.ToString("F2", CultureInfo.InvariantCulture), EftPosId ?? (int?)null, EftPosTransactionType.HasValue ? ((int)EftPosTransactionType).ToString() : "", EftPosTid, Base64UrlEftPopsReply);
         }
     }
 }

@@ -27,11 +27,11 @@ namespace GreekEcrs.CitizenIII.Models
 
         /// <summary>
         /// Mode 0 of the table command writes the table definition. The command starts with a
-        /// double-quote character, and the text fields are inserted as they are.
+        /// double-quote character, and the text fields are inserted with '/' as '-'.
         /// </summary>
         public string SetString()
         {
-            return $"\"/0/{TableIndex}/{(IsActive?"1":"0")}/{ Description}/{ Comments }/";
+            return $"\"/0/{TableIndex}/{(IsActive?"1":"0")}/{ Description.Replace("/", "-")}/{ Comments.Replace("/", "-") }/";
         }
 
         /// <summary>

@@ -109,15 +109,15 @@ namespace GreekEcrs.CitizenIII.Models
 
         /// <summary>
         /// This is the "3" sale-item command with fifteen fields after the code. Null optional
-        /// values become empty fields. Quantity uses invariant "N3", so 2.5 becomes "2.500". Price
-        /// uses invariant "N2", so 1234.5 becomes "1,234.50".
+        /// values become empty fields. Numbers are written in the invariant culture: quantity with
+        /// "F3", so 2.5 becomes "2.500", and price with "F2", so 1234.5 becomes "1234.50".
         /// </summary>
         public override string ToString()
         {
-            return string.Format("3/{0}/{1}/{2}/{3}/{4}/{5}/{6}/{7}/{8}/{9}/{10}/{11}/{12}/{13}/{14}", OperationCode,
-                PLU, Description, ExtendedDescription, Barcode, Quantity.ToString("N3", CultureInfo.InvariantCulture),
-                UnitPrice.ToString("N2", CultureInfo.InvariantCulture), DepartmentCode ?? (int?)null, VatRate, CategoryCode ?? (int?)null, SalesType.HasValue?((int)SalesType).ToString() : "",
-                GeneralFeeCategory ?? (FeeCategory?)null,
+            return string.Format(CultureInfo.InvariantCulture, "3/{0}/{1}/{2}/{3}/{4}/{5}/{6}/{7}/{8}/{9}/{10}/{11}/{12}/{13}/{14}", OperationCode,
+                PLU, Description, ExtendedDescription, Barcode, Quantity.ToString("F3", CultureInfo.InvariantCulture),
+                UnitPrice.ToString("F2", CultureInfo.InvariantCulture), DepartmentCode ?? (int?)null, VatRate, CategoryCode ?? (int?)null, SalesType.HasValue?((int)SalesType).ToString() : "",
+                GeneralFeeCategory.HasValue ? ((int)GeneralFeeCategory).ToString() : "",
                 VatExemptionCategory ?? (int?)null, FeeOTCCategory ?? (int?)null, ExtendedVatRateCategory ?? (int?)null);
         }
     }

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace GreekEcrs.CitizenIII.Models
 {
     /// <summary>
@@ -205,9 +207,9 @@ namespace GreekEcrs.CitizenIII.Models
             return $"S/" +
                 $"{Filed1()}" +
                 $"/{ (EcrIdIn_the_Store.HasValue ? EcrIdIn_the_Store.Value.ToString() : "") }" +
-                $"/{EcrDescription}/{(MaxUnitPrice.HasValue?MaxUnitPrice.ToString():"")}/" +
-                $"{(MaxSaleQuantity.HasValue ? MaxSaleQuantity.ToString() : "")}/" +
-                $"{(MaxTotalAmount.HasValue ? MaxTotalAmount.ToString() : "")}/{(MaxDailySaleAmount.HasValue ? MaxDailySaleAmount.ToString() : "")}" +
+                $"/{EcrDescription}/{(MaxUnitPrice.HasValue?MaxUnitPrice.Value.ToString(CultureInfo.InvariantCulture):"")}/" +
+                $"{(MaxSaleQuantity.HasValue ? MaxSaleQuantity.Value.ToString(CultureInfo.InvariantCulture) : "")}/" +
+                $"{(MaxTotalAmount.HasValue ? MaxTotalAmount.Value.ToString(CultureInfo.InvariantCulture) : "")}/{(MaxDailySaleAmount.HasValue ? MaxDailySaleAmount.Value.ToString(CultureInfo.InvariantCulture) : "")}" +
                 $"/{(ActiveClerks.HasValue ? ActiveClerks.ToString() : "")}" +
                 $"/{(PrintClerkMachine.HasValue ? ((int)PrintClerkMachine.Value).ToString() : "")}" +
                 $"/{OwnerTin}/{ (OpenDrawer.HasValue ? ((int)OpenDrawer.Value).ToString() : "") }/{ (IntensityOfPrinter.HasValue ? IntensityOfPrinter.ToString() :"") }/" +
@@ -226,24 +228,25 @@ namespace GreekEcrs.CitizenIII.Models
         }
 
         /// <summary>
-        /// Each flag adds one character, '1' or '0', or nothing when unset. There is no separator
-        /// between flags, so the string is as long as the number of flags that are set.
+        /// Each flag adds one character, '1' or '0'. There is no separator between flags, so an
+        /// unset flag before a set one is sent as '0' to keep the later flags in place, and the
+        /// unset flags after the last set one are left off.
         /// </summary>
         public string Filed1()
         {
             // The flags appear in property order, from departments on the X report through to DM
             // amount per VAT category.
-            return $"{(PrintDepartmentsOnXReport.HasValue?(PrintDepartmentsOnXReport.Value?"1":"0"):"") }" +
-                $"{(PrintDepartmentsOnZReport.HasValue ? (PrintDepartmentsOnZReport.Value ? "1" : "0") : "")}" +
-                $"{(PrintCategoriesOnZReport.HasValue ? (PrintCategoriesOnZReport.Value ? "1" : "0") : "")}" +
-                $"{(PrintTotalQuantityOnReceiptEnd.HasValue ? (PrintTotalQuantityOnReceiptEnd.Value ? "1" : "0") : "")}" +
-                $"{(PrintVatAnalysisOnReceiptEnd.HasValue ? (PrintVatAnalysisOnReceiptEnd.Value ? "1" : "0") : "")}" +
-                $"{(DrawerOpen.HasValue ? (DrawerOpen.Value ? "1" : "0") : "")}" +
-                $"{(BuzzerOnDrawerOpen.HasValue ? (BuzzerOnDrawerOpen.Value ? "1" : "0") : "")}" +
-                $"{(PrintFullDateTime.HasValue ? (PrintFullDateTime.Value ? "1" : "0") : "")}" +
-                $"{(EnableCutter.HasValue ? (EnableCutter.Value ? "1" : "0") : "")}" +
-                $"{(EnableFullCut.HasValue ? (EnableFullCut.Value ? "1" : "0") : "")}" +
-                $"{(GetDMAmountPerVatCategory.HasValue ? (GetDMAmountPerVatCategory.Value ? "1" : "0") : "")}";
+            return ($"{(PrintDepartmentsOnXReport.HasValue?(PrintDepartmentsOnXReport.Value?"1":"0"):" ") }" +
+                $"{(PrintDepartmentsOnZReport.HasValue ? (PrintDepartmentsOnZReport.Value ? "1" : "0") : " ")}" +
+                $"{(PrintCategoriesOnZReport.HasValue ? (PrintCategoriesOnZReport.Value ? "1" : "0") : " ")}" +
+                $"{(PrintTotalQuantityOnReceiptEnd.HasValue ? (PrintTotalQuantityOnReceiptEnd.Value ? "1" : "0") : " ")}" +
+                $"{(PrintVatAnalysisOnReceiptEnd.HasValue ? (PrintVatAnalysisOnReceiptEnd.Value ? "1" : "0") : " ")}" +
+                $"{(DrawerOpen.HasValue ? (DrawerOpen.Value ? "1" : "0") : " ")}" +
+                $"{(BuzzerOnDrawerOpen.HasValue ? (BuzzerOnDrawerOpen.Value ? "1" : "0") : " ")}" +
+                $"{(PrintFullDateTime.HasValue ? (PrintFullDateTime.Value ? "1" : "0") : " ")}" +
+                $"{(EnableCutter.HasValue ? (EnableCutter.Value ? "1" : "0") : " ")}" +
+                $"{(EnableFullCut.HasValue ? (EnableFullCut.Value ? "1" : "0") : " ")}" +
+                $"{(GetDMAmountPerVatCategory.HasValue ? (GetDMAmountPerVatCategory.Value ? "1" : "0") : " ")}").TrimEnd().Replace(' ', '0');
         }
     }
 }

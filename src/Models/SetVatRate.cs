@@ -17,8 +17,9 @@ namespace GreekEcrs.CitizenIII.Models
 
         public override string ToString()
         {
-            // An unset exemption category is sent as an empty last field.
-            return $"b/{VatA}/{VatB}/{VatC}/{VatD}/{VatExemptionCategory?.ToString()??""}";
+            // Rates use '.' decimals whatever the culture. An unset exemption category is sent as
+            // an empty last field.
+            return System.FormattableString.Invariant($"b/{VatA}/{VatB}/{VatC}/{VatD}/{VatExemptionCategory?.ToString()??""}");
         }
     }
 }

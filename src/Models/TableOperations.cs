@@ -182,12 +182,12 @@ namespace GreekEcrs.CitizenIII.Models
                     return $"&/1/{TableIndex}//{(int)DocumentType}///////////////";
                 // Zero or default values for invoice number, amount and EftPosId are sent as empty
                 // fields, not "0". DocCode is always sent, even when it is 0. The amount uses
-                // invariant "N2", so 1234.5 becomes "1,234.50".
+                // invariant "F2", so 1234.5 becomes "1234.50".
                 case TableOperationType.FinalClose:
                     return $"&/3/{TableIndex}//{(int)DocumentType}" +
                         $"/{(int)PaymentIndex}/{CustomerTin}/{(int)InvoiceType}///{(InvocieNumber == 0 ? "" : InvocieNumber.ToString())}" +
                         $"/{InvoiceSeries}/" +
-                        $"{(Amount == default(decimal) ? "" : Amount.ToString("N2", CultureInfo.InvariantCulture))}" +
+                        $"{(Amount == default(decimal) ? "" : Amount.ToString("F2", CultureInfo.InvariantCulture))}" +
                         $"/{PaymentDescription}/{(EftPosId == 0 ? "" : EftPosId.ToString())}/{(EftPosTransactionType.HasValue ? ((int)EftPosTransactionType.Value).ToString() : "")}/{DocCode}/{Uid}/{Base64Url}/";
                 // The transfer sends the source table, the destination table, the transfer type
                 // and the reply flag, which defaults to 1.
@@ -199,7 +199,7 @@ namespace GreekEcrs.CitizenIII.Models
                     return $"&/5/{TableIndex}/{(OrderNumberForReturning == 0 ? "" : OrderNumberForReturning.ToString())}/{(ReturnType.HasValue ? ((int)ReturnType.Value).ToString() : "")}/{(IdOfLinesTobeReturned == 0 ? "" : IdOfLinesTobeReturned.ToString())}//////////////";
                 // The range runs from TableIndex to ReportEndTableIndex.
                 case TableOperationType.ReportOpenTables:
-                    return $"&/10/{TableIndex}/{ReportEndTableIndex}/{(int)ReportType}/////////////";
+                    return $"&/10/{TableIndex}/{ReportEndTableIndex}/{(int)ReportType}///////////////";
                 // ReadType comes before ReportType here, with the third field left empty.
                 case TableOperationType.ReadOpenTableOrder:
                     return $"&/11/{TableIndex}//{(int)ReadType}/{(int)ReportType}//////////////";

@@ -932,7 +932,7 @@ namespace CitizenIIIDevice
                     var e = EftPosFields(id);
                     bool middleware = e[3] == "2";
                     return Ok(e[3] == "0" ? "0" : "1", e[6], e[4], e[7], e[8], e[5], e[9], e[10], e[11], e[12], e[13], e[14],
-                        e[16], middleware ? "1" : "0", e[15], middleware ? e[16] : "", e[17], e[18], e[20]);
+                        e[16], middleware ? "1" : "0", e[15], middleware ? e[16] : "", e[17], e[18], e[19], e[20]);
                 case "1":
                     var fields = (string[])EftPosFields(id).Clone();
                     Keep(fields, f);
@@ -956,8 +956,7 @@ namespace CitizenIIIDevice
         #region Values
 
         /// <summary>
-        /// Reads an amount written with '.' or ',' decimals: where both appear the last one is the
-        /// decimal separator and the other groups thousands; a lone ',' is a decimal comma.
+        /// Reads a plain amount with '.' decimals; a ',' or any other sign makes the command fail.
         /// </summary>
         public static decimal ParseAmount(string text)
         {
@@ -965,9 +964,7 @@ namespace CitizenIIIDevice
             {
                 return 0;
             }
-            char separator = text.LastIndexOf(',') > text.LastIndexOf('.') ? ',' : '.';
-            string plain = text.Replace(separator == ',' ? "." : ",", "").Replace(',', '.');
-            return decimal.Parse(plain, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
+            return decimal.Parse(text, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture);
         }
 
         private static string Money(decimal amount)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using GreekEcrs.CitizenIII;
 using GreekEcrs.CitizenIII.Exceptions;
 using GreekEcrs.CitizenIII.Models;
@@ -94,6 +95,7 @@ namespace GreekEcrs.Tests
 
             Assert.StartsWith("00/", client.Displaymessage("TOTAL\r\n12.50"));
             Assert.StartsWith("00/", client.SetCustomerDisplayMessage(new CustomerDisplaySetting { AdvertisingMessage = "Welcome", EnableAdvertisingMessage = true }));
+            Assert.StartsWith("00/", client.SetCustomerDisplayMessage(new CustomerDisplaySetting { ShowDateTimeRatherThanMessage = true }));
             client.Dispose();
         }
 
@@ -165,7 +167,11 @@ namespace GreekEcrs.Tests
             Assert.Contains("CASH 5.00", lines);
             Assert.Equal("OK", client.ReadFlashMemoryQ(folder));
             Assert.Equal(lines, File.ReadAllLines(file));
-            client.Dispose();
+
+            // A device that has gone away fails the drain.
+            device.Dispose();
+            var drain = Task.Run(() => client.ReadFlashMemoryQ(folder));
+            Assert.ThrowsAny<Exception>(() => drain.Wait(TimeSpan.FromSeconds(10)));
         }
 
         [Fact]
@@ -211,10 +217,12 @@ namespace GreekEcrs.Tests
 
             client.SetVatRate(new SetVatRate { VatA = 6, VatB = 13, VatC = 24, VatD = 17 });
             Assert.Equal("00/00/00/6/13/24/17/", client.ReadVatRates());
-            client.SetParameters(new SetParameters { PrintDepartmentsOnXReport = false, EcrDescription = "BAR", MaxUnitPrice = 500 });
+            client.SetParameters(new SetParameters { PrintDepartmentsOnXReport = false, PrintCategoriesOnZReport = true, EcrDescription = "BAR", MaxUnitPrice = 500 });
             var parameters = client.ReadParameters();
             Assert.Equal("BAR", parameters.EcrDescription);
             Assert.Equal(500m, parameters.MaxUnitPrice);
+            Assert.False(parameters.PrintDepartmentsOnZReport);
+            Assert.True(parameters.PrintCategoriesOnZReport);
             Assert.True(parameters.EnableCutter);
             client.SetFooter("Thank you" + Environment.NewLine + "See you soon");
             Assert.Equal("00/00/00/1/Thank you/1/See you soon////////", client.ReadFoot());
@@ -289,13 +297,17 @@ namespace GreekEcrs.Tests
             using var device = CitizenIIIDeviceCollection.Start();
             var client = Connect();
 
-            client.SetEftPos(new EftPosSet { CommandType = EftPosCommandType.ProgramEftPos, EftPosId = 2, EftPosType = EftPosType.LocalEftPos, ProtocalVariant = ProtocalVariant.Variant2, IpAddress = "127.0.0.1", TcpPort = 5000, TimeOut = 60, Description = "Bar terminal" });
+            client.SetEftPos(new EftPosSet { CommandType = EftPosCommandType.ProgramEftPos, EftPosId = 2, EftPosType = EftPosType.LocalEftPos, ProtocalVariant = ProtocalVariant.Variant2, IpAddress = "127.0.0.1", TcpPort = 5000, TimeOut = 60, Description = "Bar terminal",
+                EftPos11DigitsEcrId = DigitsEcrId.Eleven0Digits, UsageType = UsageType.POL1155, CustomData = CustomData.SendMcard_MIRIS });
             var read = client.ReadEftPosSetting(2);
             Assert.True(read.EftPosEnabled);
             Assert.Equal(5000, read.Port);
             Assert.Equal("Bar terminal", read.Description);
             Assert.Equal(ProtocalVariant.Variant2, read.ProtocalVariant);
             Assert.True(read.ActiveTransactions.Sale);
+            Assert.Equal(DigitsEcrId.Eleven0Digits, read.EftPos11DigitsEcrId);
+            Assert.Equal(UsageType.POL1155, read.UsageType);
+            Assert.Equal(CustomData.SendMcard_MIRIS, read.CustomData);
             Assert.StartsWith("00/", client.CheckEftPosConnection(2));
             Assert.StartsWith("00/", client.LockUnlockCancelEftPosTransaction(2, true));
             Assert.StartsWith("00/", client.ResendAllEftPosTransaction(2));

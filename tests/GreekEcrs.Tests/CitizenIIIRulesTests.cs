@@ -1,6 +1,10 @@
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using GreekEcrs.CitizenIII;
 using GreekEcrs.CitizenIII.Extensions;
 using GreekEcrs.CitizenIII.Models;
@@ -20,6 +24,24 @@ namespace GreekEcrs.Tests
             Assert.Equal(54, CitizenIIIProtocal.CalcChecksum(new byte[] { 255, 255 }));
             Assert.Equal(0, CitizenIIIProtocal.CalcChecksum(new byte[] { 99, 1 }));
             Assert.Equal(0, CitizenIIIProtocal.CalcChecksum(new byte[0]));
+        }
+
+        [Fact]
+        public async Task Reply_of_exactly_1024_bytes_ends_at_the_receive_timeout()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var protocal = new CitizenIIIProtocal("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            using var device = listener.AcceptSocket();
+            var content = "00/" + new string('A', 1018);
+            var send = Task.Run(() => protocal.SendPacket("h"));
+            device.Receive(new byte[64]);
+            device.Send(Encoding.ASCII.GetBytes(content + "/" + CitizenIIIProtocal.CalcChecksum(Encoding.ASCII.GetBytes(content + "/")).ToString("D2")));
+
+            Assert.Same(send, await Task.WhenAny(send, Task.Delay(TimeSpan.FromSeconds(90))));
+            await send;
+            Assert.Equal(content, protocal.CitizenIIIResponse);
+            listener.Stop();
         }
 
         [Fact]
@@ -75,6 +97,7 @@ namespace GreekEcrs.Tests
         public void Parameters_reply_reads_flags_by_position_and_the_optional_last_fields()
         {
             var reply = "00/00/02/10000000101/1/CASH 1/9999.99/999/99999.99/999999.99/3/1/123456789/0/5/0/0/9600/9600/40/30/1/CLERK 1/0/0/2/1";
+            CultureInfo.CurrentCulture = new CultureInfo("el-GR");
             var parameters = reply.ToSetParameter();
 
             Assert.True(parameters.PrintDepartmentsOnXReport);
@@ -83,6 +106,7 @@ namespace GreekEcrs.Tests
             Assert.False(parameters.EnableFullCut);
             Assert.True(parameters.GetDMAmountPerVatCategory);
             Assert.Equal("CASH 1", parameters.EcrDescription);
+            Assert.Equal(9999.99m, parameters.MaxUnitPrice);
             Assert.Equal("123456789", parameters.OwnerTin);
             Assert.Equal(FeeCategory.Restaurant, parameters.FeeCategory);
             Assert.True(parameters.CancelOpenTokensAndProceedZ);
@@ -92,17 +116,24 @@ namespace GreekEcrs.Tests
         [Fact]
         public void Command_builders_write_the_fields_the_device_reads()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("el-GR");
             var finalClose = new TableOperations { CommandType = TableOperationType.FinalClose, TableIndex = 4 };
             Assert.Equal("&/3/4//0/1//2/////////0///", finalClose.ToString());
+            var report = new TableOperations { CommandType = TableOperationType.ReportOpenTables, TableIndex = 1, ReportEndTableIndex = 10 };
+            Assert.Equal(finalClose.ToString().Count(c => c == '/'), report.ToString().Count(c => c == '/'));
 
             var program = new EftPosSet { CommandType = EftPosCommandType.ProgramEftPos, EftPosId = 1, ProtocalVariant = ProtocalVariant.Variant1 };
             Assert.Throws<InvalidCastException>(() => program.ToString());
 
-            var item = new SaleItem { OperationCode = "S", Description = "Cola", Quantity = 1234.5f, UnitPrice = 1234.5m, DepartmentCode = 3, VatRate = 24, SalesType = SalesType.Merchandise };
-            Assert.Equal("3/S//Cola///1,234.500/1,234.50/3/24//1////", item.ToString());
+            var item = new SaleItem { OperationCode = "S", Description = "Cola", Quantity = 1234.5f, UnitPrice = 1234.5m, DepartmentCode = 3, VatRate = 13.5m, SalesType = SalesType.Merchandise, GeneralFeeCategory = FeeCategory.Restaurant };
+            Assert.Equal("3/S//Cola///1234.500/1234.50/3/13.5//1/2///", item.ToString());
 
             var payment = new Payment { Type = PaymentType.Cash, Description = "ΜΕΤΡΗΤΑ", Amount = 1234.5m };
-            Assert.Equal("5/1/ΜΕΤΡΗΤΑ//1,234.50////", payment.ToString());
+            Assert.Equal("5/1/ΜΕΤΡΗΤΑ//1234.50////", payment.ToString());
+
+            Assert.Equal("6/0/12.5/Float-Till//", new CashInOut { Type = CashInOutType.CashIn, Amount = 12.5m, Description = "Float/Till" }.ToString());
+            Assert.Equal("b/6.5/13/24/17/", new SetVatRate { VatA = 6.5f, VatB = 13, VatC = 24, VatD = 17 }.ToString());
+            Assert.StartsWith("S/101///500.5/", new SetParameters { PrintDepartmentsOnXReport = true, PrintCategoriesOnZReport = true, MaxUnitPrice = 500.5m }.ToString());
         }
     }
 }
