@@ -54,8 +54,8 @@ namespace GreekEcrs {
 
         /// <summary>
         /// Picks the flag at the end of a plu line. For groups 2 to 4, take-away adds 4: group 3
-        /// gives 3 eat-in and 7 take-away. Group 1 ignores take-away, and any other group, 5
-        /// included, gets the default 3 or 7.
+        /// gives 3 eat-in and 7 take-away. Group 1 ignores take-away, group 5 (no VAT) gives 0, and
+        /// any other group gets the default 3 or 7.
         /// </summary>
         private int GetEatInOrTakeAwayFlag(int VatType, bool isTakeAway)
         {
@@ -70,7 +70,7 @@ namespace GreekEcrs {
                 case 4:
                     return isTakeAway ? 8 : 4;
                 //NO VAT
-                case 0:
+                case 5:
                     return 0;
             }
             return isTakeAway ? 7 : 3;
@@ -103,7 +103,7 @@ namespace GreekEcrs {
             if (Setting.ShowDiscountInReceipt) {
                 if (tovar.cenapozlava <= tovar.povcena) {
                     // A price below 10% of povcena is printed as it is, with no mod line.
-                    if ((tovar.cenapozlava / tovar.povcena) < 0.1m) {
+                    if (tovar.cenapozlava < tovar.povcena * 0.1m) {
                         return Plu(tovar, tovar.cenapozlava, IsTakeAway);
                     } else {
                         // cena is the reference when the sold price is below it. Otherwise povcena
@@ -331,7 +331,8 @@ namespace GreekEcrs {
             var returnedData = new Dictionary<string, string>();
 
             var output = new FileInfo(Setting.VarosTMAddress);
-            if (output.Exists) {
+            // Waits up to 10 s for the previous command file to go away, then returns 9401.
+            while (output.Exists) {
 
                 try {
                     output.Delete();
@@ -366,6 +367,19 @@ namespace GreekEcrs {
                 while (File.Exists(Setting.VarosTMAddress)) {
                     Thread.Sleep(200);
 
+                    // After 300 s the command file is deleted and 9402 returned, whatever output.prn
+                    // holds. If that delete fails, the timer restarts and the wait goes on.
+                    if (stopwatch.Elapsed > TimeSpan.FromSeconds(300)) {
+                        try {
+                            File.Delete(Setting.VarosTMAddress);
+                            return new Dictionary<string, string>
+                        {
+                            { "ErrorCode","9402" }
+                        };
+                        } catch (Exception ex) {
+                            stopwatch.Restart();
+                        }
+                    }
                     if (File.Exists(Path.Combine(Path.GetDirectoryName(Setting.VarosTMAddress), "output.prn"))) {
                         string Result;
                         while (true) {
@@ -404,24 +418,8 @@ namespace GreekEcrs {
                             }
                             errorLogger.Log(Result, new Exception("Output.prn content"));
                         } catch (Exception ex) {
-                            // A reply that fails to parse restarts the 300 s timer and is read
-                            // again.
-                            stopwatch.Restart();
+                            // A reply that fails to parse is read again until the 300 s timeout.
                             continue;
-                        }
-                    }
-
-                    // After 300 s the command file is deleted and 9402 returned. If that delete
-                    // fails, the timer restarts and the wait goes on.
-                    if (stopwatch.Elapsed > TimeSpan.FromSeconds(300)) {
-                        try {
-                            File.Delete(Setting.VarosTMAddress);
-                            return new Dictionary<string, string>
-                        {
-                            { "ErrorCode","9402" }
-                        };
-                        } catch (Exception ex) {
-                            stopwatch.Restart();
                         }
                     }
                 }

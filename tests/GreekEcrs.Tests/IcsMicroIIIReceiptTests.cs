@@ -4,6 +4,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using PublicLib;
 using Xunit;
 using Device = IcsMicroIIIDevice.IcsMicroIIIDevice;
@@ -130,6 +131,29 @@ namespace GreekEcrs.Tests
             Assert.Equal("3.50", receipt.TableClose(bill, "T2")["Table Total Amount"]);
             Assert.Equal($"\"to1\"  1{4.5m,10:N2}", device.Commands.Last().Last());
             Assert.Equal("3.50", receipt.TableOrder(bill, "T2")["Table Total Amount"]);
+        }
+
+        [Fact]
+        public async Task Table_order_gives_9402_after_300_seconds_when_the_reply_stays_short_or_unreadable()
+        {
+            var orders = new[] { "recStatus = open;3.50;0.00", "recStatus = busy\r\nreceipt = 0\r\nexitcode = 1" }.Select(async reply =>
+            {
+                var file = Path.Combine(Directory.CreateTempSubdirectory("ics").FullName, "ecr.txt");
+                var other = new setting { FiscalPrinterType = "AlgoBoxIII", VarosTMAddress = file, DPH = setting.DPH };
+                var order = Task.Run(() => new Receipt(other).TableOrder(Bill(BillInfo.Payways.Hotovost), "T1"));
+                while (!File.Exists(file))
+                {
+                    await Task.Delay(100);
+                }
+                File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "output.prn"), "resFile = output.prn\r\n" + reply + "\r\n");
+                var result = await order;
+                Assert.False(File.Exists(file));
+                return result["ErrorCode"];
+            }).ToArray();
+
+            var both = Task.WhenAll(orders);
+            Assert.Same(both, await Task.WhenAny(both, Task.Delay(TimeSpan.FromSeconds(330))));
+            Assert.Equal(new[] { "9402", "9402" }, both.Result);
         }
     }
 }

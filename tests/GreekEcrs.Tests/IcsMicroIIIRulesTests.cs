@@ -12,7 +12,7 @@ namespace GreekEcrs.Tests
         private static IcsMicroIII Register(bool showDiscount)
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            return new IcsMicroIII(new setting { DPH = new[] { 6m, 13m, 24m }, ShowDiscountInReceipt = showDiscount });
+            return new IcsMicroIII(new setting { DPH = new[] { 6m, 13m, 24m, 0m }, ShowDiscountInReceipt = showDiscount });
         }
 
         [Fact]
@@ -31,6 +31,11 @@ namespace GreekEcrs.Tests
 
             var returned = new Tovar(true) { nazov = "Cola", mnozstvo = -2, cenapozlava = 3.5m, DPHType = 3 };
             Assert.Equal("\"mod\" -7.00", Register(false).SaleItem(returned, false));
+
+            // A free item at 0% VAT: no division by its zero povcena, and the no-VAT flag 0.
+            var free = new Tovar(true) { barcode = "5203", nazov = "Water", mnozstvo = 1, DPHType = 4 };
+            Assert.Equal("\"plu\" 5203         Water                         1.000      0.00        0 0\r\n\"mod\" -0.00",
+                Register(true).SaleItem(free, false));
         }
     }
 }
