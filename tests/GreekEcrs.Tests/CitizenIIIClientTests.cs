@@ -12,7 +12,7 @@ using Device = CitizenIIIDevice.CitizenIIIDevice;
 namespace GreekEcrs.Tests
 {
     /// <summary>
-    /// Jobs 1 to 14: the console program and CitizenIIIClient against the Citizen III stand-in.
+    /// The console program and CitizenIIIClient against the Citizen III stand-in.
     /// </summary>
     [Collection("Citizen III device")]
     public class CitizenIIIClientTests

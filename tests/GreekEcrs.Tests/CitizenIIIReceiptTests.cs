@@ -12,7 +12,7 @@ namespace GreekEcrs.Tests
     using Receipt = GreekEcrs.CitizenIII.Receipt;
 
     /// <summary>
-    /// Jobs 15 to 17: the point-of-sale facade GreekEcrs.CitizenIII.Receipt against the stand-in.
+    /// The point-of-sale facade GreekEcrs.CitizenIII.Receipt against the stand-in.
     /// </summary>
     [Collection("Citizen III device")]
     public class CitizenIIIReceiptTests

@@ -12,7 +12,7 @@ using Device = IcsMicroIIIDevice.IcsMicroIIIDevice;
 namespace GreekEcrs.Tests
 {
     /// <summary>
-    /// Jobs 18 and 19: GreekEcrs.Receipt against the ICS Micro III stand-in on a temporary folder.
+    /// GreekEcrs.Receipt against the ICS Micro III stand-in on a temporary folder.
     /// </summary>
     public class IcsMicroIIIReceiptTests : IDisposable
     {

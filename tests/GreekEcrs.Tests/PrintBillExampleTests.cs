@@ -7,7 +7,7 @@ using Xunit;
 namespace GreekEcrs.Tests
 {
     /// <summary>
-    /// Job 20: the example prints its bill on either register.
+    /// The example prints its bill on either register.
     /// </summary>
     [Collection("Citizen III device")]
     public class PrintBillExampleTests
