@@ -246,7 +246,7 @@ namespace GreekEcrs.CitizenIII
                 if (result[0].Equals("00") && result.Length >= 4)
                 {
                     var mbytes = Math.Round((decimal.Parse(result[3]) * 512) / 1048576 / 1024, 2);
-                    return $"{mbytes.ToString()}GB";
+                    return $"{mbytes}GB";
                 }
                 // Returned for any reply without "00" or with fewer than four fields.
                 return "Unkown";
@@ -321,7 +321,7 @@ namespace GreekEcrs.CitizenIII
                 CloseCancelTransaction closeCancelTransaction = new CloseCancelTransaction()
                 { Type = CloseCancelTransactionType.CloseOpenReceipt};
 
-                var respForclose = CloseOrCancelTransaction(closeCancelTransaction);
+                CloseOrCancelTransaction(closeCancelTransaction);
 
                 return resp;
             }

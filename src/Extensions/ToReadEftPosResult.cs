@@ -50,8 +50,8 @@ namespace GreekEcrs.CitizenIII.Extensions
                 MiddlewareTid = tmp[18],
                 ActiveTransactions = active,
                 EftPos11DigitsEcrId = (DigitsEcrId)(Enum.Parse(typeof(DigitsEcrId), tmp[20])),
-                UsageType=(UsageType)(tmp.Length>21? (UsageType)(Enum.Parse(typeof(UsageType), tmp[21])):UsageType.POL1098),
-                CustomData= (CustomData)(tmp.Length > 22 ? (CustomData)(Enum.Parse(typeof(CustomData), tmp[22])) :CustomData.SendAlwaysM0)
+                UsageType=tmp.Length>21? (UsageType)(Enum.Parse(typeof(UsageType), tmp[21])):UsageType.POL1098,
+                CustomData= tmp.Length > 22 ? (CustomData)(Enum.Parse(typeof(CustomData), tmp[22])) :CustomData.SendAlwaysM0
             };
         }
     }

@@ -52,7 +52,7 @@ namespace GreekEcrs.CitizenIII.Extensions
             result.ProtocalLines = Convert.ToInt32(parameter[19]);
             result.ProtocolTimeOut = Convert.ToInt32(parameter[20]);
             result.CurrentClerkIndex = Convert.ToInt32(parameter[21]);
-            result.ClerkDescription = Convert.ToString(parameter[22]);
+            result.ClerkDescription = parameter[22];
             result.CompanyType = Convert.ToInt32(parameter[23]);
             result.RestartDeviceZNubmer = Convert.ToInt32(parameter[24]);
             result.FeeCategory = (FeeCategory)(Convert.ToInt32(parameter[25]));

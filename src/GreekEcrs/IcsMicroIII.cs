@@ -254,13 +254,10 @@ namespace GreekEcrs {
         /// other Payways adds no payment line.
         /// </summary>
         private void AddPayment(BillInfo bill, StringBuilder stringBuilder) {
-            var paymentType = PaymentType.Null;
             if (bill.Payway == BillInfo.Payways.Hotovost) {
-                paymentType = PaymentType.Cash;
-                stringBuilder.AppendLine(Pay(paymentType, 1, bill.Prijem));
+                stringBuilder.AppendLine(Pay(PaymentType.Cash, 1, bill.Prijem));
             } else if (bill.Payway == BillInfo.Payways.Karta) {
-                paymentType = PaymentType.Card;
-                stringBuilder.AppendLine(Pay(paymentType, 1, bill.get_Billsuma(bill.isWipe)));
+                stringBuilder.AppendLine(Pay(PaymentType.Card, 1, bill.get_Billsuma(bill.isWipe)));
             } else if (bill.Payway == BillInfo.Payways.HotovostKarta) {
                 stringBuilder.AppendLine(Pay(PaymentType.Cash, 1, bill.Hotovost));
                 stringBuilder.AppendLine(Pay(PaymentType.Card, 2, (bill.get_Billsuma(bill.isWipe) - bill.Hotovost)));
@@ -348,7 +345,6 @@ namespace GreekEcrs {
                         { "ErrorCode","9401" }
                     };
                 }
-                output.Exists.ToString();
             }
             using (StreamWriter writer = new StreamWriter(Setting.VarosTMAddress, false, Encoding.Default)) {
                 writer.Write(stringBuilder.ToString());
@@ -358,7 +354,6 @@ namespace GreekEcrs {
 
 
             stopwatch.Restart();
-            returnedData = new Dictionary<string, string>();
 
             using (var errorLogger = new ErrorLoger()) {
                 // Logs every command sent, with the target path in the exception text.
@@ -461,13 +456,10 @@ namespace GreekEcrs {
             stringBuilder.AppendLine("\"resFile:\" output.prn");
             stringBuilder.AppendLine("\"tag:\" Table#" + TableName);
             stringBuilder.AppendLine("\"tbo\" " + TableName);
-            var paymentType = PaymentType.Null;
             if (payways == BillInfo.Payways.Karta) {
-                paymentType = PaymentType.Card;
-                stringBuilder.AppendLine(Pay(paymentType, 1, Suma));
+                stringBuilder.AppendLine(Pay(PaymentType.Card, 1, Suma));
             } else {
-                paymentType = PaymentType.Cash;
-                stringBuilder.AppendLine(Pay(paymentType, 1, Suma));
+                stringBuilder.AppendLine(Pay(PaymentType.Cash, 1, Suma));
             }
             stringBuilder.AppendLine("\"to\" " + TableName);
             return WriteToFile(stringBuilder);

@@ -18,7 +18,7 @@ namespace GreekEcrs.CitizenIII.Models
         public override string ToString()
         {
             return
-                $"O/{(int) Type}/{(ReceiptNumber.HasValue ? ((int) ReceiptNumber.Value).ToString() : "")}/{(DocumentType.HasValue ? ((int) DocumentType).ToString() : "")}/{UID}";
+                $"O/{(int) Type}/{(ReceiptNumber.HasValue ? ReceiptNumber.Value.ToString() : "")}/{(DocumentType.HasValue ? DocumentType.Value.ToString() : "")}/{UID}";
         }
     }
 }

@@ -69,7 +69,7 @@ namespace GreekEcrs.CitizenIII.Models
             // This is the "5" payment command. The amount uses invariant "F2", so 1234.5 becomes
             // "1234.50". An unset EftPosId or transaction type is sent as an empty field.
             return string.Format("5/{0}/{1}/{2}/{3}/{4}/{5}/{6}/{7}", (int)Type, Description, ExtendedDescription,
-                Amount.ToString("F2", CultureInfo.InvariantCulture), EftPosId ?? (int?)null, EftPosTransactionType.HasValue ? ((int)EftPosTransactionType).ToString() : "", EftPosTid, Base64UrlEftPopsReply);
+                Amount.ToString("F2", CultureInfo.InvariantCulture), EftPosId, EftPosTransactionType.HasValue ? ((int)EftPosTransactionType).ToString() : "", EftPosTid, Base64UrlEftPopsReply);
         }
     }
 }

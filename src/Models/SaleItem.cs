@@ -116,9 +116,9 @@ namespace GreekEcrs.CitizenIII.Models
         {
             return string.Format(CultureInfo.InvariantCulture, "3/{0}/{1}/{2}/{3}/{4}/{5}/{6}/{7}/{8}/{9}/{10}/{11}/{12}/{13}/{14}", OperationCode,
                 PLU, Description, ExtendedDescription, Barcode, Quantity.ToString("F3", CultureInfo.InvariantCulture),
-                UnitPrice.ToString("F2", CultureInfo.InvariantCulture), DepartmentCode ?? (int?)null, VatRate, CategoryCode ?? (int?)null, SalesType.HasValue?((int)SalesType).ToString() : "",
+                UnitPrice.ToString("F2", CultureInfo.InvariantCulture), DepartmentCode, VatRate, CategoryCode, SalesType.HasValue?((int)SalesType).ToString() : "",
                 GeneralFeeCategory.HasValue ? ((int)GeneralFeeCategory).ToString() : "",
-                VatExemptionCategory ?? (int?)null, FeeOTCCategory ?? (int?)null, ExtendedVatRateCategory ?? (int?)null);
+                VatExemptionCategory, FeeOTCCategory, ExtendedVatRateCategory);
         }
     }
 }
