@@ -1175,7 +1175,7 @@ namespace GreekEcrs.CitizenIII
             {
                 CommandType = TableOperationType.StartClosureProcedure,
                 TableIndex = TableIndex,
-                DocumentType = (DocumentType)(IsReceipt ? 0 : 1)
+                DocumentType = IsReceipt ? DocumentType.Receipt : DocumentType.Invoice
             };
             string message = tableOperations.ToString();
             try
@@ -1209,7 +1209,7 @@ namespace GreekEcrs.CitizenIII
             {
                 CommandType = TableOperationType.FinalClose,
                 TableIndex = TableIndex,
-                DocumentType = (DocumentType)(IsReceipt ? 0 : 1),
+                DocumentType = IsReceipt ? DocumentType.Receipt : DocumentType.Invoice,
                 PaymentIndex = paymentType,
                 PaymentDescription = PaymentDescription,
                 EftPosId = paymentType == PaymentType.Cash ? 0 : EftPosId,
@@ -1249,7 +1249,7 @@ namespace GreekEcrs.CitizenIII
         }
 
         /// <summary>
-        /// The short report maps to ReportType 0 and the long report to 1.
+        /// The short report is ReportType.Short (0) and the long report ReportType.Analytical (1).
         /// </summary>
         public string ReportOpenTables(int StartTableId, int EndTableId, bool ShortReportType = true)
         {
@@ -1258,7 +1258,7 @@ namespace GreekEcrs.CitizenIII
                 CommandType = TableOperationType.ReportOpenTables,
                 TableIndex = StartTableId,
                 ReportEndTableIndex = EndTableId,
-                ReportType = (ReportType)(ShortReportType ? 0 : 1)
+                ReportType = ShortReportType ? ReportType.Short : ReportType.Analytical
             };
             string message = tableOperations.ToString();
             try
@@ -1329,7 +1329,7 @@ namespace GreekEcrs.CitizenIII
         }
 
         /// <summary>
-        /// A whole transfer maps to TransferType 0 and a partial transfer to 1.
+        /// A whole transfer is TransferType.FullTransfer (0) and a partial one PartialTransfer (1).
         /// </summary>
         public TransferTableResult StartTransferTable(int SourceTableIndex, int DestinationTableIndex, bool IsWholeTransfer)
         {
@@ -1338,7 +1338,7 @@ namespace GreekEcrs.CitizenIII
                 CommandType = TableOperationType.StartTransferTransactions,
                 TableIndex = SourceTableIndex,
                 DestinationTableIndex = DestinationTableIndex,
-                TransferType = (TransferType)(IsWholeTransfer ? 0 : 1)
+                TransferType = IsWholeTransfer ? TransferType.FullTransfer : TransferType.PartialTransfer
             };
             string message = tableOperations.ToString();
             try
@@ -1354,8 +1354,8 @@ namespace GreekEcrs.CitizenIII
         }
 
         /// <summary>
-        /// ReturnType is 0 for an item return, 2 for a table return and 1 otherwise. IsItemReturn
-        /// wins when both flags are true.
+        /// ReturnType is Item (0) for an item return, Table (2) for a table return and Order (1)
+        /// otherwise. IsItemReturn wins when both flags are true.
         /// </summary>
         public string StartReturnTransaction(int TableIndex, int OrderNumberForReturning, bool IsItemReturn, bool isTableReturn, int IdOfLinesTobeReturned)
         {
@@ -1364,7 +1364,7 @@ namespace GreekEcrs.CitizenIII
                 CommandType = TableOperationType.StartAReturnTransaction,
                 TableIndex = TableIndex,
                 OrderNumberForReturning = OrderNumberForReturning,
-                ReturnType = (ReturnType)(IsItemReturn ? 0 : isTableReturn ? 2 : 1),
+                ReturnType = IsItemReturn ? ReturnType.Item : isTableReturn ? ReturnType.Table : ReturnType.Order,
                 IdOfLinesTobeReturned = IdOfLinesTobeReturned
             };
             string message = tableOperations.ToString();
