@@ -825,7 +825,7 @@ namespace GreekEcrs.CitizenIII
             {
                 return "";
             }
-            List<string> headerLines = new List<string>();
+            List<string> footerLines = new List<string>();
             // Splitting on each newline character with RemoveEmptyEntries drops blank lines and
             // the empty piece between '\r' and '\n'.
             var splitedLines = Footer.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -839,7 +839,7 @@ namespace GreekEcrs.CitizenIII
                 for (int i = 0; i < 6; i++)
                 {
                     int Length = Math.Min(Footer.Substring(start).Length, 42);
-                    headerLines.Add(Footer.Substring(start, Length));
+                    footerLines.Add(Footer.Substring(start, Length));
                     start += Length;
                     if (start >= Footer.Length)
                     {
@@ -853,38 +853,38 @@ namespace GreekEcrs.CitizenIII
                 // kept in the list but never sent.
                 foreach (var item in splitedLines)
                 {
-                    headerLines.Add(item.Substring(0, Math.Min(item.Length, 42)));
+                    footerLines.Add(item.Substring(0, Math.Min(item.Length, 42)));
                 }
             }
             Models.Footer footer = new Models.Footer();
             footer.FontStyle1 = Models.FontStyle.Normal;
             // The list holds at least one entry here, because the whitespace check above rules out
             // an empty footer.
-            footer.Line1 = headerLines[0];
-            if (headerLines.Count > 1)
+            footer.Line1 = footerLines[0];
+            if (footerLines.Count > 1)
             {
                 footer.FontStyle2 = Models.FontStyle.Normal;
-                footer.Line2 = headerLines[1];
+                footer.Line2 = footerLines[1];
             }
-            if (headerLines.Count > 2)
+            if (footerLines.Count > 2)
             {
                 footer.FontStyle3 = Models.FontStyle.Normal;
-                footer.Line3 = headerLines[2];
+                footer.Line3 = footerLines[2];
             }
-            if (headerLines.Count > 3)
+            if (footerLines.Count > 3)
             {
                 footer.FontStyle4 = Models.FontStyle.Normal;
-                footer.Line4 = headerLines[3];
+                footer.Line4 = footerLines[3];
             }
-            if (headerLines.Count > 4)
+            if (footerLines.Count > 4)
             {
                 footer.FontStyle5 = Models.FontStyle.Normal;
-                footer.Line5 = headerLines[4];
+                footer.Line5 = footerLines[4];
             }
-            if (headerLines.Count > 5)
+            if (footerLines.Count > 5)
             {
                 footer.FontStyle6 = Models.FontStyle.Normal;
-                footer.Line6 = headerLines[5];
+                footer.Line6 = footerLines[5];
             }
                                     
             try

@@ -18,12 +18,12 @@ namespace GreekEcrs.CitizenIII.Extensions
             {
                 // Field 19 holds one flag per transaction kind: sale, instalments, pre-approval,
                 // mail order. For example, "1010" enables sale and pre-approval.
-                var a= tmp[19];
+                var flags= tmp[19];
 
-                active.Sale = a[0]=='1';
-                active.SaleInstallments = a[1] == '1';
-                active.PreApproval = a[2] == '1';
-                active.MailOrder = a[3] == '1';
+                active.Sale = flags[0]=='1';
+                active.SaleInstallments = flags[1] == '1';
+                active.PreApproval = flags[2] == '1';
+                active.MailOrder = flags[3] == '1';
             }
 
             

@@ -43,14 +43,14 @@ namespace GreekEcrs {
                 // characters, so "12 Cola" becomes "ΕΙΔΗ 12 Cola". Longer names keep everything
                 // from the first space onwards. With no space, every occurrence of the leading
                 // digit run is removed.
-                Match match1 = numbersRegex.Match(name);
-                if (match1.Success) {
+                Match leadingDigits = numbersRegex.Match(name);
+                if (leadingDigits.Success) {
                     if (name.Length < 23) {
                         name = "ΕΙΔΗ " + name;
                     } else if (name.Contains(" ")) {
                         name = name.Substring(name.IndexOf(" "));
                     } else {
-                        name = name.Replace(match1.Value, string.Empty);
+                        name = name.Replace(leadingDigits.Value, string.Empty);
                     }
                 }
 
