@@ -4,15 +4,13 @@ using System;
 namespace GreekEcrs.CitizenIII.Extensions
 {
     /// <summary>
-    /// Defines the <see cref="ToDeviceStatus" />.
+    /// Parses the reply to the "?" status command.
     /// </summary>
     public static class ToDeviceStatus
     {
         /// <summary>
-        /// The toDeviceStatus.
+        /// Reads the two status bytes of the reply into a <see cref="DeviceStatus"/>.
         /// </summary>
-        /// <param name="value">The value<see cref="string"/>.</param>
-        /// <returns>The <see cref="DeviceStatus"/>.</returns>
         public static DeviceStatus toDeviceStatus(this string value)
         {
             DeviceStatus status = new DeviceStatus();

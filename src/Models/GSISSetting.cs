@@ -6,7 +6,7 @@ namespace GreekEcrs.CitizenIII.Models
     public class GSISSetting
     {
         /// <summary>
-        /// Gets or sets a value indicating whether [activate g s is].
+        /// Whether the GSIS link is active, sent as 1 or 0.
         /// </summary>
         public bool ActivateGSIS { get; set; }
 

@@ -155,7 +155,6 @@ namespace GreekEcrs.CitizenIII.Models
         /// <summary>
         /// 声称指令用字符串
         /// </summary>
-        /// <returns></returns>
         public string ToSetString()
         {
             // This is a ten-character flag string: Sale, Installments, PreApproval and MailOrder,
